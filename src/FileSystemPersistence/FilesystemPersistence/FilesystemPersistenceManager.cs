@@ -1589,7 +1589,7 @@ namespace PrireNor.PM.Persistence.XPDL
                                 if (tmp.Content != null)
                                 {
                                     FileInfo finame = new FileInfo(tmp.Content);
-                                    tmp.Content = tempPath + @"\" + finame.Name;
+                                    tmp.Content = Path.Combine(tempPath, item.Key + finame.Extension);
                                 }
                             }
                         }
@@ -1666,12 +1666,12 @@ namespace PrireNor.PM.Persistence.XPDL
                                             if (pro.CustomPropertyType != CustomPropertyType.DatabaseSource) //Database source Content is Empty
                                             {
                                                 string[] data;
-                                                data = proVal.Content.Split(new char[] { '\\' });
+                                                data = proVal.Content.Split(new char[] { '\\', Path.DirectorySeparatorChar });
                                                 if (data != null && data.Length >= 2)
                                                 {
                                                     //the last data attribute is the real file name
                                                     // the second last is directory name
-                                                    proVal.Content = dirAttachment + data[data.Length - 2] + "\\" + data[data.Length - 1];
+                                                    proVal.Content = dirAttachment + data[data.Length - 2] + Path.DirectorySeparatorChar + data[data.Length - 1];
                                                 }
                                             }
                                         }

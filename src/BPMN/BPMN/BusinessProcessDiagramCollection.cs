@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace PrireNor.PM.BPMN
+{
+    /// <summary>
+    /// The diagrams of a project
+    /// </summary>
+    public class BusinessProcessDiagramCollection : List<BusinessProcessDiagram>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace PrireNor.PM.CustomProperties
+{
+    /// <summary>
+    /// Kind of a custom property
+    /// </summary>
+    public enum CustomPropertyType
+    {
+        Attachment,
+        DatabaseSource
+    }
+}
