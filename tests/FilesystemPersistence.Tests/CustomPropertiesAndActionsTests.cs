@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using PrireNor.PM.BusinessEntities;
 using PrireNor.PM.BusinessEntities.Actions;
 using PrireNor.PM.CustomProperties;
@@ -46,6 +48,23 @@ namespace PrireNor.PM.Persistence.XPDL.Tests
             loaded.Path = Path.Combine(TestFolder.create(), "second.bpm");
             manager.Persist(loaded);
             assertLoaded(manager.Load(new Project { Name = "Attachments", Path = loaded.Path }), element, definition, attachmentBytes, formElement, formBytes);
+        }
+
+        [Fact]
+        public void FilesHoldingOtherTypesAreRefused()
+        {
+            Project project = new Project { Path = Path.Combine(TestFolder.create(), "other.bpm") };
+            project.CustomProperties.ElementCustomProperties[Guid.NewGuid()] = new Version(1, 2);
+            FileSystemPersistenceManager manager = new FileSystemPersistenceManager();
+            manager.Persist(project);
+            Assert.Throws<SerializationException>(() => manager.Load(new Project { Path = project.Path }));
+
+            string definitions = Path.Combine(TestFolder.create(), "definitions.bin");
+            using (Stream stream = File.Create(definitions))
+            {
+                new BinaryFormatter().Serialize(stream, new List<Version> { new Version(1, 2) });
+            }
+            Assert.Throws<SerializationException>(() => new CustomPropertyManager().import(definitions));
         }
 
         private static void assertLoaded(Project loaded, Object element, CustomProperty definition, byte[] attachmentBytes, Object formElement, byte[] formBytes)

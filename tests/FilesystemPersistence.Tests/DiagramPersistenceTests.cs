@@ -109,6 +109,12 @@ namespace PrireNor.PM.Persistence.XPDL.Tests
             ProcessDocSettings settings = Assert.Single(Assert.Single(loaded.DocumentationSettings).Settings);
             Assert.Equal(embedded.Id, Assert.Single(settings.Elements).Id);
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(Path.Combine(TestFolder.of(loaded), FileSystemPersistenceManager.IMAGESHEADERFOOTER, "logo.png")));
+
+            byte[] whole = File.ReadAllBytes(project.Path);
+            File.WriteAllBytes(project.Path, whole.Take(whole.Length / 2).ToArray());
+            Assert.Throws<ZipException>(() => manager.Load(new Project { Path = project.Path }));
+            File.WriteAllText(project.Path, "not an archive");
+            Assert.Throws<ZipException>(() => manager.Load(new Project { Path = project.Path }));
         }
 
         [Fact]

@@ -1618,7 +1618,7 @@ namespace PrireNor.PM.Persistence.XPDL
 
                 //Loads Custom properties values
                 string documentDirectory = Path.Combine(folder, DOCUMENT_DIRECTORYNAME);
-                IFormatter formatter = new BinaryFormatter();
+                IFormatter formatter = new BinaryFormatter { Binder = new CustomPropertyBinder() };
                 if (Directory.Exists(documentDirectory) && File.Exists(Path.Combine(documentDirectory, CUSTOM_PROPERTIES_FILENAME_ITEM)))
                 {
                     Stream stream = new FileStream(Path.Combine(documentDirectory, CUSTOM_PROPERTIES_FILENAME_ITEM),
@@ -1800,6 +1800,7 @@ namespace PrireNor.PM.Persistence.XPDL
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
 
                     while (theEntry != null)
@@ -1840,7 +1841,7 @@ namespace PrireNor.PM.Persistence.XPDL
                         }
                         catch (Exception)
                         {
-                            theEntry = null;
+                            throw;
                         }
                     }
                 }

@@ -42,7 +42,7 @@ namespace PrireNor.PM.CustomProperties
         /// <param name="fileName">File to read</param>
         public void import(string fileName)
         {
-            IFormatter formatter = new BinaryFormatter();
+            IFormatter formatter = new BinaryFormatter { Binder = new CustomPropertyBinder() };
             using (Stream stream = File.OpenRead(fileName))
             {
                 Definitions = (List<CustomProperty>)formatter.Deserialize(stream);
