@@ -222,8 +222,8 @@ namespace PrireNor.PM.Persistence.XPDL
                             {
                                 Directory.CreateDirectory(tempPath);
                             }
-                            FastZip documendFiles = new FastZip();
-                            documendFiles.ExtractZip(fi.FullName, Path.Combine(tempDirectory, DOCUMENT_DIRECTORYNAME), "");
+                            FastZip documentFiles = new FastZip();
+                            documentFiles.ExtractZip(fi.FullName, Path.Combine(tempDirectory, DOCUMENT_DIRECTORYNAME), "");
                             File.Delete(fi.FullName);
 
                             //Rename files to xpdl intergrated format
@@ -569,8 +569,8 @@ namespace PrireNor.PM.Persistence.XPDL
             {
 
                 fs = new FileStream(filezip, FileMode.Create);
-                FastZip documendFiles = new FastZip();
-                documendFiles.CreateZip(fs, Path.Combine(Path.Combine(folder, DOCUMENT_DIRECTORYNAME), ATTACHMENTS_FOLDER + Path.DirectorySeparatorChar), true, ".*$", "");
+                FastZip documentFiles = new FastZip();
+                documentFiles.CreateZip(fs, Path.Combine(Path.Combine(folder, DOCUMENT_DIRECTORYNAME), ATTACHMENTS_FOLDER + Path.DirectorySeparatorChar), true, ".*$", "");
                 return filezip;
             }
             catch (ZipException)
@@ -842,8 +842,8 @@ namespace PrireNor.PM.Persistence.XPDL
                     }
 
                     //Zip Files
-                    FastZip documendFilesZip = new FastZip();
-                    documendFilesZip.CreateZip(Path.Combine(folder, DOCUMENTATION_ZIP), documentDirectory, false, ".*$");
+                    FastZip documentFilesZip = new FastZip();
+                    documentFilesZip.CreateZip(Path.Combine(folder, DOCUMENTATION_ZIP), documentDirectory, false, ".*$");
 
                     filesToZip.Add(Path.Combine(folder, DOCUMENTATION_ZIP));
                 }
@@ -1127,14 +1127,14 @@ namespace PrireNor.PM.Persistence.XPDL
                                     {
                                         if (wNode.Name == "Font")
                                         {
-                                            string fontFooterName = wNode.Attributes["name"].Value;
-                                            float fontFooterSize = float.Parse(wNode.Attributes["size"].Value);
-                                            bool fontFooterItalic = wNode.Attributes["italic"].Value == "true" ? true : false;
-                                            bool fontFooterBold = wNode.Attributes["bold"].Value == "true" ? true : false;
-                                            bool fontFooterStrikeout = wNode.Attributes["strikeout"].Value == "true" ? true : false;
-                                            bool fontFooterUnderline = wNode.Attributes["underline"].Value == "true" ? true : false;
+                                            string watermarkFontName = wNode.Attributes["name"].Value;
+                                            float watermarkFontSize = float.Parse(wNode.Attributes["size"].Value);
+                                            bool watermarkFontItalic = wNode.Attributes["italic"].Value == "true" ? true : false;
+                                            bool watermarkFontBold = wNode.Attributes["bold"].Value == "true" ? true : false;
+                                            bool watermarkFontStrikeout = wNode.Attributes["strikeout"].Value == "true" ? true : false;
+                                            bool watermarkFontUnderline = wNode.Attributes["underline"].Value == "true" ? true : false;
 
-                                            preferences.Watermark.Font = GetFont(fontFooterName, fontFooterSize, fontFooterItalic, fontFooterBold, fontFooterStrikeout, fontFooterUnderline);
+                                            preferences.Watermark.Font = GetFont(watermarkFontName, watermarkFontSize, watermarkFontItalic, watermarkFontBold, watermarkFontStrikeout, watermarkFontUnderline);
                                         }
                                         else if (wNode.Name == "ForeColor")
                                         {
@@ -1897,14 +1897,14 @@ namespace PrireNor.PM.Persistence.XPDL
 
         private ArrayList RenameFiles(ArrayList filesInZip)
         {
-            ArrayList NewfilesInZip = new ArrayList();
+            ArrayList newFilesInZip = new ArrayList();
             foreach (string file in filesInZip)
             {
                 if (File.Exists(file))
                 {
-                    string fileFile = Path.GetFileName(file);
+                    string fileName = Path.GetFileName(file);
                     string newFileNamePart = string.Empty;
-                    string[] tempFileName = fileFile.Split('_');
+                    string[] tempFileName = fileName.Split('_');
                     newFileNamePart = tempFileName[tempFileName.Length - 1];
                     if (newFileNamePart.EndsWith("_"))
                     {
@@ -1940,10 +1940,10 @@ namespace PrireNor.PM.Persistence.XPDL
                     {
                         path = file;
                     }
-                    NewfilesInZip.Add(path);
+                    newFilesInZip.Add(path);
                 }
             }
-            filesInZip = NewfilesInZip;
+            filesInZip = newFilesInZip;
             return filesInZip;
         }
 
@@ -1960,14 +1960,14 @@ namespace PrireNor.PM.Persistence.XPDL
                     {
                         fileVersion += part;
                     }
-                    int first = int.Parse(fileVersion);
+                    int fileVersionNumber = int.Parse(fileVersion);
                     string currentVersion = "";
                     foreach (string part in "1.5.0.1".Split('.'))
                     {
                         currentVersion += part;
                     }
-                    int second = int.Parse(currentVersion);
-                    return (first < second);
+                    int currentVersionNumber = int.Parse(currentVersion);
+                    return (fileVersionNumber < currentVersionNumber);
                 }
                 return true;
             }
