@@ -260,8 +260,7 @@ namespace PrireNor.PM.Persistence.XPDL
                 //old versions had only one diagram to all pools
                 if (isOldVersion)
                 {
-                    BusinessProcessDiagramCollection loadedDiagrams = new BusinessProcessDiagramCollection();
-                    loadedDiagrams = project.Diagrams;
+                    BusinessProcessDiagramCollection loadedDiagrams = project.Diagrams;
                     //only split the default diagram
                     foreach (BusinessProcessDiagram diagram in loadedDiagrams)
                     {
@@ -1032,7 +1031,7 @@ namespace PrireNor.PM.Persistence.XPDL
                             OpenedElement openElement = new OpenedElement();
                             openElement.IdDiagram = child.Attributes["idDiagram"].Value;
                             openElement.IdSubprocess = child.Attributes["idSubprocess"].Value;
-                            if (OpenedElementType.Diagram.ToString() == child.Attributes["type"].Value.ToString())
+                            if (OpenedElementType.Diagram.ToString() == child.Attributes["type"].Value)
                             {
                                 openElement.Type = OpenedElementType.Diagram;
                             }
@@ -1049,7 +1048,7 @@ namespace PrireNor.PM.Persistence.XPDL
                         if (!string.IsNullOrEmpty(tempVersion))
                         {
                             version = Convert.ToInt32(tempVersion);
-                            currentVersion = Convert.ToInt32("1");
+                            currentVersion = 1;
                             if (version > currentVersion)
                             {
                                 throw new OldVersionFileException();
@@ -1943,8 +1942,7 @@ namespace PrireNor.PM.Persistence.XPDL
                     newFilesInZip.Add(path);
                 }
             }
-            filesInZip = newFilesInZip;
-            return filesInZip;
+            return newFilesInZip;
         }
 
         private bool IsOldVersion(string filePath)
