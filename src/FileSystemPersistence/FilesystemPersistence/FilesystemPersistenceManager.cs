@@ -529,10 +529,10 @@ namespace PrireNor.PM.Persistence.XPDL
                 input = input.Replace(quote.ToString(), "&quot;");
                 const char apostrophe = '\'';
                 input = input.Replace(apostrophe.ToString(), "&apos;");
-                const char menor = '<';
-                input = input.Replace(menor.ToString(), "&lt;");
-                const char mayor = '>';
-                input = input.Replace(mayor.ToString(), "&gt;");
+                const char lessThan = '<';
+                input = input.Replace(lessThan.ToString(), "&lt;");
+                const char greaterThan = '>';
+                input = input.Replace(greaterThan.ToString(), "&gt;");
             }
             return input;
         }
@@ -547,10 +547,10 @@ namespace PrireNor.PM.Persistence.XPDL
                 input = input.Replace("&quot;", quote.ToString());
                 const char apostrophe = '\'';
                 input = input.Replace("&apos;", apostrophe.ToString());
-                const char menor = '<';
-                input = input.Replace("&lt;", menor.ToString());
-                const char mayor = '>';
-                input = input.Replace("&gt;", mayor.ToString());
+                const char lessThan = '<';
+                input = input.Replace("&lt;", lessThan.ToString());
+                const char greaterThan = '>';
+                input = input.Replace("&gt;", greaterThan.ToString());
             }
             return input;
         }
